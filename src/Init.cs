@@ -401,7 +401,7 @@ public class Init : MonoBehaviour
             return;
         }
         // Нажатие лево
-        if (posScan.x > (xPiko - 225) &&
+        if (posScan.x > (xPiko - 2.25) &&
             posScan.x < (xPiko - 0.75) &&
             posScan.y > (yPiko - 1.5) &&
             posScan.y < (yPiko + 1.5))
