@@ -840,6 +840,7 @@ public class Init : MonoBehaviour
                     if (CheckAloneRed(CMap, i_mainCMap))
                     {
                         ((TreeNode)(CMap.Children[i_mainCMap].Value)).text = "alone";
+                        lCountAlone++;
                     }
                     CMap.Children[i_mainCMap].Title = "red";
                     // Flood-fill marks are cleared after each search. Otherwise the next ball's
