@@ -85,6 +85,21 @@ public class Jobs
 
     private static string Snapshot() => string.Join(" ", Player.Scene.Where(go => go.name.StartsWith("red") || go.name.StartsWith("purple") || go.name == "black").Select(go => go.transform.position.x + "," + go.transform.position.y));
 
+    private static void AssertFrozen()
+    {
+        var frozen = Snapshot();
+        Run("wait 0.3");
+        Assert.Equal(frozen, Snapshot());
+    }
+
+    // How far each ball moves along x in a frame of 0.01 s.
+    private static float[] StepX(string[] balls)
+    {
+        var before = balls.Select(Pos).ToArray();
+        Player.Frame(0.01f);
+        return balls.Select((name, i) => Math.Abs(Pos(name).x - before[i].x)).ToArray();
+    }
+
     // The arrows that lead from the marker's corner along its row into the field, down or up its column, and back.
     private static (string along, string inward, string back) Directions()
     {
@@ -94,11 +109,17 @@ public class Jobs
 
     private static string Opposite(string key) => key == "DownArrow" ? "UpArrow" : "DownArrow";
 
-    // Starts a game, then lays one open trail block two cells along a wall and two into the field.
-    private static Vector3 OpenTrail()
+    // Starts a game; the first step comes 160 ms after the game's own start at the earliest.
+    private static void Play()
     {
         Program.Load(true);
         Run("wait 0.2");
+    }
+
+    // Starts a game, then lays one open trail block two cells along a wall and two into the field.
+    private static Vector3 OpenTrail()
+    {
+        Play();
         var (along, inward, _) = Directions();
         Step(along);
         Step(along);
@@ -146,8 +167,7 @@ public class Jobs
     public void ArrowKeysMoveTheMarkerAndLayATrailThatAWallCloses()
     {
         if (Fresh()) return;
-        Program.Load(true);
-        Run("wait 0.2");
+        Play();
         var start = Pos("black");
         var (along, inward, back) = Directions();
         var walls = Blocks();
@@ -158,7 +178,6 @@ public class Jobs
         Assert.Equal(walls, Blocks());
         Step(inward);
         var trail = Pos("black");
-        At("black", start.x + (trail.x - start.x), start.y + (trail.y - start.y));
         Assert.Equal(0.5f, Math.Abs(trail.x - start.x), 3);
         Assert.Equal(0.5f, Math.Abs(trail.y - start.y), 3);
         Assert.Equal(walls + 1, Blocks());
@@ -174,8 +193,7 @@ public class Jobs
     public void ThePadSteersByMouseOrTouchAndStopsOnRelease()
     {
         if (Fresh()) return;
-        Program.Load(true);
-        Run("wait 0.2");
+        Play();
         var start = Pos("black");
         var (along, inward, _) = Directions();
         // The outer left column at the pad's height is no arrow's zone.
@@ -251,9 +269,7 @@ public class Jobs
         }
         Run("wait 0.1");
         At("black_red", Pos("black").x, Pos("black").y);
-        var frozen = Snapshot();
-        Run("wait 0.3");
-        Assert.Equal(frozen, Snapshot());
+        AssertFrozen();
     }
 
     [Fact]
@@ -267,15 +283,11 @@ public class Jobs
             Place(purple, new Vector3(100, 10));
         }
         var reds = new[] { "red1", "red2", "red3", "red4" };
-        var before = reds.Select(Pos).ToArray();
-        Player.Frame(0.01f);
-        var step = reds.Select((name, i) => Math.Abs(Pos(name).x - before[i].x)).ToArray();
+        var step = StepX(reds);
         // Inside the left wall, cut off from every other red ball.
         Place("red0", new Vector3(-2.375f, 3.7f));
         Run("wait 4.3");
-        before = reds.Select(Pos).ToArray();
-        Player.Frame(0.01f);
-        var faster = reds.Select((name, i) => Math.Abs(Pos(name).x - before[i].x)).ToArray();
+        var faster = StepX(reds);
         var moved = Enumerable.Range(0, 4).Where(i => step[i] > 0 && faster[i] > 0).ToArray();
         Assert.NotEmpty(moved);
         Assert.All(moved, i => Assert.Equal(1.2, faster[i] / step[i], 2));
@@ -286,9 +298,7 @@ public class Jobs
         }
         Run("wait 4.2");
         At("win", 0f, -0.3f);
-        var frozen = Snapshot();
-        Run("wait 0.3");
-        Assert.Equal(frozen, Snapshot());
+        AssertFrozen();
     }
 
     [Fact]
