@@ -16,7 +16,7 @@ public class Jobs
 {
     private static bool child;
 
-    public static void Main(string[] args)
+    private static void Main(string[] args)
     {
         child = true;
         typeof(Jobs).GetMethod(args[0]).Invoke(new Jobs(), BindingFlags.DoNotWrapExceptions, null, args.Skip(1).ToArray<object>(), null);
