@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags
     {
-        Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4
+        SolidColor
     }
 
     public class Camera : Component

@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began, Moved, Stationary, Ended, Canceled
+        Began, Canceled
     }
 
     public struct Touch
