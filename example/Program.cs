@@ -40,6 +40,7 @@ public static class Program
             case "click": Input.MouseDown(new Vector3(Number(words[1]), Number(words[2]))); break;
             case "release": Input.MouseUp(); break;
             case "touch": Input.SetTouch(new Vector2(Number(words[1]), Number(words[2])), TouchPhase.Began); break;
+            case "lift": Input.SetTouch(new Vector2(), TouchPhase.Ended); break;
             case "cancel": Input.SetTouch(new Vector2(), TouchPhase.Canceled); break;
             case "wait": Wait(Number(words[1])); break;
             case "show": Show(); break;

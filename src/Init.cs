@@ -125,8 +125,9 @@ public class Init : MonoBehaviour
                             OnClick(rh.collider.gameObject);
                         }
                         break;
-                    // A cancelled touch stops the marker and returns every arrow to its unpressed
-                    // look.
+                    // A touch that ends or is cancelled stops the marker and returns every arrow to
+                    // its unpressed look.
+                    case TouchPhase.Ended:
                     case TouchPhase.Canceled: // Отмена нажатия
                         // Работа с пиктограммой управления
                         fUp = false;
@@ -221,23 +222,19 @@ public class Init : MonoBehaviour
                 OFFPiko();
                 fDown = true;
             }
-            // Only one arrow release is handled per frame. The flags still end up cleared, because
-            // each key sends its own key-up.
+            // Every arrow released in this frame clears its flag.
             if (Input.GetKeyUp(KeyCode.RightArrow))
             {
                 fRight = false;
             }
-            else
             if (Input.GetKeyUp(KeyCode.LeftArrow))
             {
                 fLeft = false;
             }
-            else
             if (Input.GetKeyUp(KeyCode.UpArrow))
             {
                 fUp = false;
             }
-            else
             if (Input.GetKeyUp(KeyCode.DownArrow))
             {
                 fDown = false;
@@ -742,8 +739,8 @@ public class Init : MonoBehaviour
             {
                 // The axis with the larger offset from the block centre is the one that hit. That
                 // axis's velocity is flipped; a tie flips y.
-                var dx = Math.Abs(Math.Abs(posRed.x) - Math.Abs(posBlock.x));
-                var dy = Math.Abs(Math.Abs(posRed.y) - Math.Abs(posBlock.y));
+                var dx = Math.Abs(posRed.x - posBlock.x);
+                var dy = Math.Abs(posRed.y - posBlock.y);
                 // Первое попадание
                 if (Cred.Children.Count == 0)
                 {

@@ -213,10 +213,13 @@ public class Jobs
         var zone = inward == "DownArrow" ? "touch 270 96" : "touch 270 360";
         Run(zone, "wait 0.3");
         Assert.True(Shown("pikoUp1off"));
-        var stopped = Pos("black");
-        Run(zone, "wait 0.1", "cancel", "wait 0.3");
-        At("black", stopped.x, stopped.y + (inward == "UpArrow" ? 0.25f : -0.25f));
-        Assert.False(Shown("pikoUp1on") || Shown("pikoDown1on"));
+        foreach (var end in new[] { "cancel", "lift" })
+        {
+            var stopped = Pos("black");
+            Run(zone, "wait 0.1", end, "wait 0.3");
+            At("black", stopped.x, stopped.y + (inward == "UpArrow" ? 0.25f : -0.25f));
+            Assert.False(Shown("pikoUp1on") || Shown("pikoDown1on"));
+        }
     }
 
     [Fact]

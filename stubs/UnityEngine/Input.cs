@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began, Canceled
+        Began, Ended, Canceled
     }
 
     public struct Touch
