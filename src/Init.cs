@@ -757,10 +757,10 @@ public class Init : MonoBehaviour
                 }
                 var preX_preY = Cred.Children[0]; // Title, Value - X, Attribute - Y
                 // Второе попадание
-                if ((float)Math.Round((float)(preX_preY.Value), 2) == (float)Math.Round(goRed.transform.position.x, 2) &&
-                    (float)Math.Round((float)(preX_preY.Attribute), 2) == (float)Math.Round(goRed.transform.position.y, 2))
+                if (Math.Round((float)(preX_preY.Value), 2) == Math.Round(goRed.transform.position.x, 2) &&
+                    Math.Round((float)(preX_preY.Attribute), 2) == Math.Round(goRed.transform.position.y, 2))
                 {
-                    if (((string)(preX_preY.Title)) == "n")
+                    if (preX_preY.Title == "n")
                     {
                         Cred.Value = -(float)(Cred.Value);
                         Cred.Attribute = +(float)(Cred.Attribute);
@@ -821,7 +821,7 @@ public class Init : MonoBehaviour
         // Сканируем карту
         for (int i_mainCMap = 0; i_mainCMap < CMap.Children.Count; i_mainCMap++)
         {
-            if (((string)(CMap.Children[i_mainCMap].Title)) == "red")
+            if (CMap.Children[i_mainCMap].Title == "red")
             {
                 // "alone" is stored in the ball's own TreeNode, so a trapped ball is counted again
                 // without a new search. Only Refr clears the mark.
@@ -844,7 +844,7 @@ public class Init : MonoBehaviour
                     // search would treat visited cells as walls.
                     foreach (var item in CMap.Children)
                     {
-                        if (((string)(item.Title)) == "check")
+                        if (item.Title == "check")
                         {
                             item.Title = null;
                         }
@@ -908,12 +908,12 @@ public class Init : MonoBehaviour
     // Проверка на красный
     private static bool Find(TreeNode CMap, int i_root)
     {
-        if (((string)(CMap.Children[i_root].Title)) == "red") // Найден red
+        if (CMap.Children[i_root].Title == "red") // Найден red
         {
             return true;
         }
         else
-        if (((string)(CMap.Children[i_root].Title)) == null) // Найден черный участок
+        if (CMap.Children[i_root].Title == null) // Найден черный участок
         {
             CMap.Children[i_root].Title = "check";
             // Направо
@@ -1082,10 +1082,10 @@ public class Init : MonoBehaviour
         var preX_preY = Cpurple.Children[0]; // Title, Value - X, Attribute - Y
         // Trying to leave again from the same rounded spot alternates between flipping x and
         // flipping y. This lets a ball turn corners where one flip is not enough.
-        if ((float)Math.Round((float)(preX_preY.Value), 2) == (float)Math.Round(goPurple.transform.position.x, 2) &&
-                (float)Math.Round((float)(preX_preY.Attribute), 2) == (float)Math.Round(goPurple.transform.position.y, 2))
+        if (Math.Round((float)(preX_preY.Value), 2) == Math.Round(goPurple.transform.position.x, 2) &&
+                Math.Round((float)(preX_preY.Attribute), 2) == Math.Round(goPurple.transform.position.y, 2))
         {
-            if (((string)(preX_preY.Title)) == "n")
+            if (preX_preY.Title == "n")
             {
                 Cpurple.Value = -(float)(Cpurple.Value);
                 Cpurple.Attribute = +(float)(Cpurple.Attribute);
@@ -1168,7 +1168,7 @@ public class Init : MonoBehaviour
     {
         foreach (var item in CHeapBlock.Children)
         {
-            if (((string)(item.Title)) == "0")
+            if (item.Title == "0")
             {
                 item.Title = "1";
                 ((GameObject)(item.Key)).transform.position = pos;
