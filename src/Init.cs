@@ -649,9 +649,9 @@ public class Init : MonoBehaviour
         }
         // A free cell gets a block that goes into both the wall list and the trail list. As a
         // wall, enemies already bounce off it; as trail, it stays deadly until it is closed.
-        var C = FromHeapBlock(new Vector3(posBlack.x, posBlack.y, zBlock));
-        CLstBlock.Child = C;
-        CLstBlockTemp.Child = C;
+        var CBlock = FromHeapBlock(new Vector3(posBlack.x, posBlack.y, zBlock));
+        CLstBlock.Child = CBlock;
+        CLstBlockTemp.Child = CBlock;
         return true;
     }
     #endregion
@@ -942,12 +942,10 @@ public class Init : MonoBehaviour
     // Создаем карту блоков
     private static TreeNode CreateMap()
     {
-        Vector2 pos;
         TreeNode CMap = new TreeNode();
         foreach (var item in LstPosPanel)
         {
-            pos = new Vector2(item.x, item.y);
-            CMap.Child = new TreeNode { Attribute = pos };
+            CMap.Child = new TreeNode { Attribute = item };
         }
         // Добавление блоков на карту
         AddBlockToMap(CMap);
