@@ -1368,7 +1368,7 @@ public class Init : MonoBehaviour
     private static bool stop = false; // Флаг остановки игры
     private static Vector3 s = new Vector3(3.2f, 3.2f, 0f); // Размер блока
     private static List<Vector2> LstPosPanel = new List<Vector2>(); // Список позиций панели для привязки шарика
-    // --- Шарik_0 --- 
+    // --- Шарик_0 --- 
     private static float zBlack = 0f;
     /// <summary>
     /// The four start positions are the field corners, all on the two-thick border. The marker
@@ -1381,12 +1381,12 @@ public class Init : MonoBehaviour
     private static GameObject blackGO = null; // Go шарика_1
     private static GameObject black_redGO = null; // Go шарика_2
     private static int Black_speed_ms = 160;
-    // --- Шарik_1 --- 
+    // --- Шарик_1 --- 
     private static float zRed = -1f;
     private static Vector3 red_startpos = new Vector3(0, 0, zRed);
     private static float red_speed = 1f; // Скорость шарика
     private static TreeNode Cred0 = new TreeNode(), Cred1 = new TreeNode(), Cred2 = new TreeNode(), Cred3 = new TreeNode(), Cred4 = new TreeNode();
-    // --- Шарik_2 --- 
+    // --- Шарик_2 --- 
     private static float zPurple = -1f;
     /// <summary>
     /// Purple balls start inside the left or right wall column, at x = ±2.25, since they can only
